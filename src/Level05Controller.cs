@@ -72,8 +72,8 @@ public class Level05Controller : MonoBehaviour, IMethodsCallbacks
     
     public void onMethodCallback(bool status, string message, string code)
     {
-        // Completion needs a successful status, this level's code and the "DONE" message together.
-        if(status && code.Equals(CODE_WAVE_COUNTDOWN) && message.Equals("DONE"))
+        // Completion needs a successful status, this level's code and the "COUNTDOWN_DONE" message together.
+        if(status && code.Equals(CODE_WAVE_COUNTDOWN) && message.Equals("COUNTDOWN_DONE"))
         {
             Debug.Log("NIVEL COMPLETADO!");
             Completed();

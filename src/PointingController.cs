@@ -67,6 +67,7 @@ public class PointingController : MonoBehaviour
             levelController = GameObject.FindWithTag("Level").GetComponent<LevelController>();
             handler = levelController.theCamera.GetComponent<CameraHandler>();
         }
+        cameraShake = levelController.theCamera.GetComponent<cameraShake>();
     }
 
     private void Start()

@@ -143,6 +143,16 @@ public class SpawnController : MonoBehaviour
 
     IEnumerator Spawning(float spawnDelay)
     {
+        // Ends the coroutine once totalWaves waves have spawned.
+        if (!infiniteWaves)
+        {
+            if (totalWaves.Equals(0) || currentWave > totalWaves)
+            {
+                Debug.Log("ALL WAVES COMPLETED Total: " + totalWaves);
+                yield break;
+            }
+        }
+
         running = true;
 
         yield return new WaitForSeconds(spawnDelay);
@@ -162,17 +172,6 @@ public class SpawnController : MonoBehaviour
         if (GameManager.instance != null)
         {
             GameManager.instance.currentLevelStats.MaxWaves = currentWave;
-        }
-
-        // yield return null only waits one frame and does not end the coroutine, so spawning
-        // continues past totalWaves.
-        if (!infiniteWaves)
-        {
-            if (totalWaves.Equals(0) || currentWave >= totalWaves)
-            {
-                Debug.Log("ALL WAVES COMPLETED Total: " + totalWaves);
-                yield return null;
-            }
         }
 
         // YOU DECIDE HOW THINGS SHOULD SPAWN IN YOUR LEVEL
@@ -258,16 +257,14 @@ public class SpawnController : MonoBehaviour
 
                     if (bossSetInitialValues)
                     {
-                        // Boss health is raised by enemyHealthIncrement, not bossHealthIncrement;
-                        // the boss increments below only double.
                         bossInstance.GetComponent<enemy>().health = bossHealth;
                     }
                     else
                     {
                         if (currentWave >= wavesBeforeBosses + 1)
                         {
-                            bossInstanceEnemy.GetComponent<enemy>().health += enemyHealthIncrement;
-                            bossInstanceEnemy.GetComponent<enemy>().fireRate += enemyFireRateIncrement;
+                            bossInstanceEnemy.GetComponent<enemy>().health += bossHealthIncrement;
+                            bossInstanceEnemy.GetComponent<enemy>().fireRate += bossFireRateIncrement;
                         }
                     }
 

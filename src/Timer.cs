@@ -148,23 +148,23 @@ public class Timer : MonoBehaviour
         }
         else if (timeFormat.Equals("2"))
         {
-            textTimer.text = string.Format("{0:D0}:{1:D1}", timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D3}", timeSpan.Seconds, timeSpan.Milliseconds).ToString();
         }
         else if (timeFormat.Equals("3"))
         {
-            textTimer.text = string.Format("{0:D0}:{1:D1}:{2:D2}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D3}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
         }
         else if (timeFormat.Equals("4"))
         {
-            textTimer.text = string.Format("{0:D0}:{1:D1}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
         }
         else if (timeFormat.Equals("5"))
         {
-            textTimer.text = string.Format("{0:D0}:{1:D1}:{2:D2}:{3:D3}:{4:D4}", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D2}:{4:D3}", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
         }
         else
         {
-            textTimer.text = string.Format("{0:D0}:{1:D1}", timeSpan.Minutes, timeSpan.Seconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds).ToString();
         }
     }
 
@@ -180,23 +180,23 @@ public class Timer : MonoBehaviour
         }
         else if (formatCode.Equals("2"))
         {
-            returnValue = string.Format("{0:D0}:{1:D1}", timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D3}", timeSpan.Seconds, timeSpan.Milliseconds).ToString();
         }
         else if (formatCode.Equals("3"))
         {
-            returnValue = string.Format("{0:D0}:{1:D1}:{2:D2}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D2}:{2:D3}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
         }
         else if (formatCode.Equals("4"))
         {
-            returnValue = string.Format("{0:D0}:{1:D1}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
         }
         else if (formatCode.Equals("5"))
         {
-            returnValue = string.Format("{0:D0}:{1:D1}:{2:D2}:{3:D3}:{4:D4}", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D2}:{4:D3}", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
         }
         else
         {
-            returnValue = string.Format("{0:D0}:{1:D1}", timeSpan.Minutes, timeSpan.Seconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds).ToString();
         }
         return returnValue;
     }

@@ -1,0 +1,6 @@
+public enum EnemyCategoryEnum
+{
+    Ground,
+    Air,
+    GroundAir
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class EnemyInitialConfig
+{
+    public float health;
+    public MinMaxRange speedRange;
+    public float fearProbability;
+}

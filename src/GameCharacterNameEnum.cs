@@ -1,0 +1,6 @@
+public enum GameCharacterNameEnum
+{
+    Soldier,
+    Police,
+    Dron
+}
