@@ -18,6 +18,8 @@ public static class Program
     public static void Start()
     {
         EngineHost.Reset();
+        // The project's Physics 2D setting: triggers (the enemies' Sight areas) do not stop raycasts.
+        Physics2D.queriesHitTriggers = false;
         if (Environment.GetEnvironmentVariable("FIREBASE_DATABASE_JSON") == null)
         {
             Environment.SetEnvironmentVariable("FIREBASE_DATABASE_JSON", System.IO.Path.Combine(AppContext.BaseDirectory, "database.json"));

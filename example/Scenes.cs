@@ -468,7 +468,7 @@ public static class Scenes
         senses.areaY = Make("AreaY", sight.transform).transform;
         senses.areaXY = Make("AreaXY", sight.transform).transform;
         Set(senses, "spr", sprite);
-        Set(senses, "lineOfSightEnd", Make("LineOfSightEnd", sight.transform, -20, 0).transform);
+        Set(senses, "lineOfSightEnd", Make("LineOfSightEnd", sight.transform, 20, 0).transform);
 
         // The ragdoll parts rest until death: kinematic, their joint and collider off.
         GameObject head = Make("head", soldier.transform, 0, 1.5f);

@@ -18,7 +18,8 @@ public static class Rigidbody2DExtensions
         float root = Mathf.Sqrt(discriminant(rb, target, force));
         float lowAngle = Mathf.Atan((force * force - root) / (gravity * Mathf.Abs(dx)));
         float highAngle = Mathf.Atan((force * force + root) / (gravity * Mathf.Abs(dx)));
-        float angle = Mathf.Lerp(lowAngle, highAngle, arch);
+        // Only these two angles reach the target at this speed: arch picks one, below 0.5 the low one.
+        float angle = arch < 0.5f ? lowAngle : highAngle;
 
         rb.velocity = new Vector2(Mathf.Sign(dx) * force * Mathf.Cos(angle), force * Mathf.Sin(angle));
     }

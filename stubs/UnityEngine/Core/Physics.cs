@@ -102,11 +102,13 @@ namespace UnityEngine
     public static class Physics2D
     {
         public static Vector2 gravity = new Vector2(0, -9.81f);
+        public static bool queriesHitTriggers = true;   // the project's Physics 2D setting "Queries Hit Triggers"
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         internal static void Reset()
         {
             gravity = new Vector2(0, -9.81f);
+            queriesHitTriggers = true;
             touching.Clear();
         }
 
@@ -217,6 +219,7 @@ namespace UnityEngine
             var hits = new List<RaycastHit2D>();
             foreach (Collider2D c in Colliders())
             {
+                if (c.isTrigger && !queriesHitTriggers) continue;
                 Bounds b = c.bounds;
                 float enter = 0, exit = distance;
                 if (!Slab(origin.x, d.x, b.min.x, b.max.x, ref enter, ref exit) || !Slab(origin.y, d.y, b.min.y, b.max.y, ref enter, ref exit)) continue;
