@@ -36,7 +36,7 @@ public class LevelTests
     }
 
     // The country is known, so PreLoad asks no outside service for it; the best score of LEVEL_01 is 70.
-    static void Main(bool tutorial = false)
+    static void Launch(bool tutorial = false)
     {
         string prefs = Path.GetTempFileName();
         File.WriteAllText(prefs, "{\"GAME_PLAYER_COUNTRY\":\"ES\",\"GAME_PLAYER_ALIAS\":\"Ana\",\"LEVEL_01\":70" + (tutorial ? "}" : ",\"GAME_TUTORIAL\":\"false\"}"));
@@ -52,7 +52,7 @@ public class LevelTests
 
     static LevelController Play(bool tutorial = false)
     {
-        Main(tutorial);
+        Launch(tutorial);
         return Tap();
     }
 
@@ -89,7 +89,7 @@ public class LevelTests
     [Fact]
     public void WithoutCutsceneSpawningStartsAtOnceAndALowScoreIsNeitherKeptNorUploaded()
     {
-        Main();
+        Launch();
         GameManager.instance.levelsPrefabs[0].GetComponent<LevelController>().InitialCutscene = false;
         LevelController level = Tap();
         Assert.True(level.spawnController.running);
@@ -356,7 +356,7 @@ public class LevelTests
     [Fact]
     public void StartingALevelMakesTheUisDirectChildrenTextsAndImagesTransparent()
     {
-        Main();
+        Launch();
         Transform ui = GameObject.Find("UI").transform;
         GameObject first = Scenes.Make("First", ui), second = Scenes.Make("Second", ui);
         Text text = first.AddComponent<Text>();
