@@ -139,6 +139,7 @@ public class EnemyTests
         Play();
         Wait(10);
         enemy a = Living[0], b = Living[1];
+        b.GetComponent<Rigidbody2D>().position += new Vector2(8, 0);
         Hit(a, "Ammo");
         Assert.Equal(25, a.health);
         Assert.True(Playing(new[] { "Enemy_Damage" }));
