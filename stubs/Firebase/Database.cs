@@ -22,8 +22,6 @@ namespace Firebase.Database
 
         private FirebaseDatabase() { }
 
-        public static FirebaseDatabase DefaultInstance { get { return GetInstance(FirebaseApp.DefaultInstance.databaseUrl); } }
-
         public DatabaseReference RootReference { get { return new DatabaseReference(new string[0]); } }
 
         public static FirebaseDatabase GetInstance(string url)
@@ -48,7 +46,6 @@ namespace Firebase.Database
             listeners.Clear();
             root = null;
             loaded = false;
-            FirebaseApp.DefaultInstance.databaseUrl = null;
         }
 
         internal static JToken Parse(string json)

@@ -1,12 +1,9 @@
-// Stand-in for the Firebase SDK's app and its editor extension: the default app only carries the
-// database url that FirebaseDatabase.DefaultInstance opens.
+// Stand-in for the Firebase SDK's app and its editor extension: the game only names their namespaces
+// (`using Firebase; using Firebase.Unity.Editor;`), so each holds its one class and nothing more.
 namespace Firebase
 {
     public sealed class FirebaseApp
     {
-        public static FirebaseApp DefaultInstance { get; } = new FirebaseApp();
-
-        internal string databaseUrl;
     }
 }
 
@@ -14,9 +11,5 @@ namespace Firebase.Unity.Editor
 {
     public static class FirebaseEditorExtensions
     {
-        public static void SetEditorDatabaseUrl(this FirebaseApp app, string databaseUrl)
-        {
-            app.databaseUrl = databaseUrl;
-        }
     }
 }

@@ -36,7 +36,6 @@ namespace UnityEngine
         public static Vector3 mousePosition => mouse;
         public static bool GetMouseButtonDown(int b) => b == 0 && buttonDown;
         public static bool GetMouseButton(int b) => b == 0 && button;
-        public static bool GetMouseButtonUp(int b) => b == 0 && buttonUp;
         public static float GetAxis(string axis) => axis == "Mouse ScrollWheel" ? scrollNow : 0;
 
         internal static void Reset()
@@ -188,12 +187,9 @@ namespace UnityEngine
 
         public static string GetString(string key, string defaultValue = "") => data.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static int GetInt(string key, int defaultValue = 0) => data.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => data.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static void SetString(string key, string value) => Set(key, value);
         public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
         public static bool HasKey(string key) => data.ContainsKey(key);
-        public static void DeleteKey(string key) { data.Remove(key); Save(); }
         public static void DeleteAll() { data.Clear(); Save(); }
         public static void Save()
         {

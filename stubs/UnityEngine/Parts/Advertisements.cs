@@ -3,34 +3,32 @@ namespace UnityEngine.Advertisements
 {
     public static class Advertisement
     {
-        public static bool isInitialized { get; private set; }
+        private static bool initialized;
 
         public static void Initialize(string gameId, bool testMode)
         {
-            isInitialized = true;
+            initialized = true;
             Debug.Log("Advertisement: initialized game " + gameId + (testMode ? " in test mode" : ""));
         }
 
         public static class Banner
         {
-            public static bool isLoaded { get; private set; }
             public static bool isShown { get; private set; } // stand-in only
 
             public static void Show(string placementId)
             {
-                if (!isInitialized)
+                if (!initialized)
                 {
                     Debug.LogWarning("Advertisement: banner " + placementId + " not shown, ads are not initialized");
                     return;
                 }
-                isLoaded = isShown = true;
+                isShown = true;
                 Debug.Log("Advertisement: banner " + placementId + " shown");
             }
 
             public static void Hide(bool destroy = false)
             {
                 isShown = false;
-                isLoaded &= !destroy;
                 Debug.Log("Advertisement: banner hidden" + (destroy ? " and destroyed" : ""));
             }
         }

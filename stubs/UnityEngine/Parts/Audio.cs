@@ -21,9 +21,7 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
-        public AudioMixerGroup outputAudioMixerGroup;
         [NonSerialized] public float time; // playback position in seconds
         [NonSerialized] private bool playing, paused;
 

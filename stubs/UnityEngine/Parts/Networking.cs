@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -60,11 +60,6 @@ namespace UnityEngine.Networking
                 error = e.Message;
                 result = Result.ConnectionError;
             }
-        }
-
-        public void Dispose()
-        {
-            downloadHandler = null;
         }
     }
 

@@ -31,11 +31,6 @@ namespace UnityEngine.UI
     {
         public Color normalColor;
         public Color highlightedColor;
-        public Color pressedColor;
-        public Color selectedColor;
-        public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
 
         public static ColorBlock defaultColorBlock
         {
@@ -44,12 +39,7 @@ namespace UnityEngine.UI
                 return new ColorBlock
                 {
                     normalColor = new Color(1f, 1f, 1f, 1f),
-                    highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-                    pressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f),
-                    selectedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-                    disabledColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 128f / 255f),
-                    colorMultiplier = 1f,
-                    fadeDuration = 0.1f
+                    highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f)
                 };
             }
         }
@@ -99,6 +89,5 @@ namespace UnityEngine.UI
         public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
 
         public AspectMode aspectMode = AspectMode.None;
-        public float aspectRatio = 1f;
     }
 }
