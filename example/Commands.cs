@@ -3,11 +3,13 @@ using System;
 using System.Globalization;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Commands
 {
     static Vector2 touch;
+    static EventTrigger held;
 
     /// <summary>Runs one command; false once the player quits.</summary>
     public static bool Execute(string line)
@@ -33,8 +35,17 @@ public static class Commands
                     Console.WriteLine("No active object named " + argument);
                     break;
                 }
-                touch = Camera.main.WorldToScreenPoint(target.transform.position);
-                EngineHost.Touch(0, touch);
+                EventTrigger trigger = target.GetComponent<EventTrigger>();
+                if (trigger != null)
+                {
+                    held = trigger;
+                    Raise(held, EventTriggerType.PointerDown);
+                }
+                else
+                {
+                    touch = Camera.main.WorldToScreenPoint(target.transform.position);
+                    EngineHost.Touch(0, touch);
+                }
                 EngineHost.Frame();
                 break;
             case "drag":
@@ -43,7 +54,15 @@ public static class Commands
                 EngineHost.Frame();
                 break;
             case "release":
-                EngineHost.Lift(0);
+                if (held != null)
+                {
+                    Raise(held, EventTriggerType.PointerUp);
+                    held = null;
+                }
+                else
+                {
+                    EngineHost.Lift(0);
+                }
                 EngineHost.Frame();
                 break;
             case "look":
@@ -83,6 +102,18 @@ public static class Commands
             Console.WriteLine("No active button or toggle named " + name);
         }
         EngineHost.Frame();
+    }
+
+    /// <summary>A press or release on a button that has an EventTrigger, as the UI's event system sends it.</summary>
+    static void Raise(EventTrigger trigger, EventTriggerType id)
+    {
+        foreach (EventTrigger.Entry entry in trigger.triggers)
+        {
+            if (entry.eventID == id)
+            {
+                entry.callback.Invoke(null);
+            }
+        }
     }
 
     static float Number(string word)

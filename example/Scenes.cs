@@ -5,6 +5,7 @@ using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.Playables;
 using UnityEngine.Timeline;
 using UnityEngine.UI;
@@ -54,6 +55,18 @@ public static class Scenes
             button.onClick.AddListener(action);
         }
         return button;
+    }
+
+    /// <summary>An EventTrigger on the button: pressing it calls down, releasing it calls up.</summary>
+    static void Hold(Button button, UnityAction down, UnityAction up)
+    {
+        EventTrigger trigger = button.gameObject.AddComponent<EventTrigger>();
+        foreach ((EventTriggerType id, UnityAction call) in new[] { (EventTriggerType.PointerDown, down), (EventTriggerType.PointerUp, up) })
+        {
+            EventTrigger.Entry entry = new EventTrigger.Entry { eventID = id };
+            entry.callback.AddListener(call);
+            trigger.triggers.Add(entry);
+        }
     }
 
     /// <summary>Sets a private [SerializeField] field, as the inspector does.</summary>
@@ -181,6 +194,7 @@ public static class Scenes
         GameObject highscores = Highscores(ui.transform);
         MakeButton("ButtonPlay", menu.transform, () => GameManager.instance.playLevel(0), () => menu.SetActive(false));
         MakeButton("ButtonHighscores", menu.transform, () => highscores.SetActive(true));
+        MakeButton("ButtonMusic", menu.transform, () => AudioManager.instance.setMusicEnabled(!AudioManager.instance.musicEnabled, "Menu_Music"));
         LanguageChangeItems menuTexts = menu.AddComponent<LanguageChangeItems>();
         menuTexts.allText = new Text[] { Label("TextPlay", menu.transform), Label("TextHighscores", menu.transform) };
 
@@ -287,6 +301,8 @@ public static class Scenes
         controller.buttonFinishLevel = MakeButton("ButtonFinishLevel", uiPanel, controller.EndLevel);
         controller.buttonMoveCameraLeft = MakeButton("ButtonMoveCameraLeft", uiPanel);
         controller.buttonMoveCameraRight = MakeButton("ButtonMoveCameraRight", uiPanel);
+        Hold(controller.buttonMoveCameraLeft, controller.disableActionsWhenButtonLeft, controller.enableActionsWhenButtonsReleasedLeft);
+        Hold(controller.buttonMoveCameraRight, controller.disableActionsWhenButtonRight, controller.enableActionsWhenButtonsReleasedRight);
         GameObject banner = Make("WavesBanner", uiPanel);
         Animator bannerAnimator = banner.AddComponent<Animator>();
         AutoTypeText typing = banner.AddComponent<AutoTypeText>();
@@ -406,7 +422,8 @@ public static class Scenes
     {
         GameObject barricade = Make(name, root, x, 2);
         Box(barricade, 6, 6);
-        barricade.AddComponent<Barricade>();
+        // Two hits: the first wave's two soldiers break through a player who does not shoot.
+        barricade.AddComponent<Barricade>().hitsToEliminate = 2;
         return barricade;
     }
 

@@ -56,7 +56,7 @@ public class EnemySenses : MonoBehaviour
         if (ammoInRange)
         {
             // The trigger can report ammo that was destroyed without an exit event, so a null
-            // transform clears the flag.
+            // transform clears the flags.
             if (ammoTransform != null)
             {
                 // Ammo counts as in the area only strictly inside x in (pos.x - offsetX, pos.x)
@@ -73,6 +73,7 @@ public class EnemySenses : MonoBehaviour
             else
             {
                 ammoInRange = false;
+                ammoInArea = false;
             }
         }
     }
@@ -125,6 +126,7 @@ public class EnemySenses : MonoBehaviour
         {
             ammoTransform = null;
             ammoInRange = false;
+            ammoInArea = false;
         }
     }
 

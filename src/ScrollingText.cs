@@ -21,6 +21,7 @@ public class ScrollingText : MonoBehaviour
     private string currentMessagesLanguage;
     private int messagesCurrentIndex = 0;
     private bool startCalled = false;
+    private bool newMessage;
 
     private void Awake()
     {
@@ -60,11 +61,12 @@ public class ScrollingText : MonoBehaviour
     {
         // A message shows only while its language equals GameManager.instance.currentLanguage,
         // which must exist. After a language change the ticker goes blank.
+        this.newMessage = true;
         if (this.currentMessagesLanguage.Equals(GameManager.instance.currentLanguage) && this.messages != null && this.messages.Count > 0)
         {
             this.showMessage = true;
-            // The text starts transparent. The coroutine makes it opaque after it sees the length
-            // change and re-measures the width.
+            // The text starts transparent. The coroutine re-measures the width of each new message
+            // and makes it opaque.
             this.textMeshProComponent.color = new Color(this.textMeshProComponent.color.r, this.textMeshProComponent.color.g, this.textMeshProComponent.color.b, 0);
             this.textMeshProComponent.text = this.messages[this.messagesCurrentIndex];
             // Round-robin: with 3 messages the order is 0, 1, 2, 0.
@@ -103,9 +105,6 @@ public class ScrollingText : MonoBehaviour
         float textEndX = textCorners[3].x;
         textWidth = textEndX - textStartX;
 
-        // A new message is detected only by a change in text length.
-        float initialTextLenght = textMeshProComponent.text.Length;
-
         while (true)
         {
             // Set the anchored position of the text object to the scroll position
@@ -115,9 +114,9 @@ public class ScrollingText : MonoBehaviour
                     textRectTransform.anchoredPosition3D.z
                     );
 
-            if (this.textMeshProComponent.text.Length != initialTextLenght)
+            if (this.newMessage)
             {
-                initialTextLenght = this.textMeshProComponent.text.Length;
+                this.newMessage = false;
                 Vector3[] textCorners2 = new Vector3[4];
                 textRectTransform.GetWorldCorners(textCorners2);
                 textStartX = textCorners2[0].x;

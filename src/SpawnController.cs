@@ -372,8 +372,6 @@ public class SpawnController : MonoBehaviour
                             break;
                     }
 
-                    // Counted before the interval wait, so NextWave cannot see zero while this
-                    // wave is still spawning.
                     enemiesAlive += 1;
 
                     if (enemySetInitialValues)
@@ -425,12 +423,12 @@ public class SpawnController : MonoBehaviour
 
     /// <summary>
     /// Called at the end of each spawn pass and from elsewhere; it only acts when no enemies are
-    /// left, so the last kill has to call it again.
+    /// left and no pass is running, so a kill during a pass starts no wave.
     /// </summary>
     public void NextWave()
     {
         // !!! NOTE! USE THIS EVENT TO SEE WHEN A WAVE HAS CLEARED
-        if (enemiesAlive == 0)
+        if (enemiesAlive == 0 && !running)
         {
             if (levelController.lostLevel)
                 return;

@@ -51,10 +51,10 @@ public class TutorialScript : MonoBehaviour
 	{
 		if(tutorialComplete || !tutorialEnabled)
 		{
-			// Disabling only stops later frames; the chain below still runs this frame. Once panel
-			// 7 has opened, this switches the component off for good, and the close button still
-			// works through the UI.
+			// Once panel 7 has opened, this switches the component off for good, and the close
+			// button still works through the UI.
 			enabled = false;
+			return;
 		}
 		
 		//PANEL_1

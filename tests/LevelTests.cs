@@ -60,6 +60,7 @@ public class LevelTests
     public void CutsceneSpawningCountdownFinishWinAndCompletedSavesUploadsAndAdvances()
     {
         LevelController level = Play();
+        level.spawnController.enemiesPerWave = 1; // one soldier cannot break a barricade
         Assert.False(level.spawnController.running);
         Assert.Contains("Timeline finished: Level01_Start", Game.Output(() => Game.Do("wait 3")));
         Assert.True(level.spawnController.running);
@@ -93,7 +94,6 @@ public class LevelTests
         GameManager.instance.levelsPrefabs[0].GetComponent<LevelController>().InitialCutscene = false;
         LevelController level = Tap();
         Assert.True(level.spawnController.running);
-        Game.Do("tap ButtonCloseTutorial1"); // shown although seen: TutorialScript's slip, reported
         level.timer.addToTimer(-59.5f);
         Game.Do("wait 1");
         GameManager.instance.currentLevelStats.Score = 40;
@@ -202,16 +202,12 @@ public class LevelTests
         LevelController level = Play();
         Game.Do("wait 3");
         CircleCollider2D pointer = Game.Find<CircleCollider2D>("PlayerPointer");
-        level.disableActionsWhenButtonLeft();
-        Game.Do("wait 0.02");
+        Game.Do("press ButtonMoveCameraLeft", "wait 0.02");
         Assert.False(pointer.enabled || level.buttonMoveCameraRight.gameObject.activeSelf);
-        level.enableActionsWhenButtonsReleasedLeft();
-        level.disableActionsWhenButtonRight();
-        Game.Do("wait 0.02");
+        Game.Do("release", "press ButtonMoveCameraRight", "wait 0.02");
         Assert.False(pointer.enabled || level.buttonMoveCameraLeft.gameObject.activeSelf);
         Assert.True(level.buttonMoveCameraRight.gameObject.activeSelf);
-        level.enableActionsWhenButtonsReleasedRight();
-        Game.Do("wait 0.02");
+        Game.Do("release", "wait 0.02");
         Assert.True(pointer.enabled && level.buttonMoveCameraLeft.gameObject.activeSelf);
         CircleCollider2D left = level.movePoints._movePoints[0].GetComponent<CircleCollider2D>(), right = level.movePoints._movePoints[1].GetComponent<CircleCollider2D>();
         Game.Do("press PlayerPointer");
@@ -225,12 +221,11 @@ public class LevelTests
     }
 
     [Fact]
-    public void ThreeEnemyHitsEliminateABarricadeAndLoseManagerCountsTheRest()
+    public void TwoEnemyHitsEliminateABarricadeAndLoseManagerCountsTheRest()
     {
         LevelController level = Play();
         GameObject barricade = level.loseManager.objectsToLose[0];
         Foe(20, 2, "Ammo");
-        Foe(20, 2);
         Foe(20, 2);
         Game.Do("wait 0.1");
         Assert.True(barricade.activeSelf);

@@ -13,14 +13,14 @@ public class MainSceneTests
     }
 
     [Fact]
-    public void MusicChoiceIsSavedWithLanguageAndLevelAndReadOnTheNextLaunch()
+    public void MusicButtonChoiceIsSavedWithLanguageAndLevelAndALaterLevelStartsNoMusic()
     {
         string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
         Game.Start(null, prefs);
         Game.Do("tap ToggleAccept", "tap ButtonContinue", "wait 0.5");
         GameManager.instance.setGameSettings(new GameSettings("Deutsch", true, 0));
         GameManager.instance.currentLevel = 2;
-        AudioManager.instance.setMusicEnabled(false, "Menu_Music");
+        Game.Do("tap ButtonMusic");
 
         Game.Start(null, prefs);
         Game.Do("wait 0.5");
@@ -28,6 +28,8 @@ public class MainSceneTests
         Assert.Equal(("Deutsch", false, 2), (settings.language, settings.musicEnabled, settings.level));
         Assert.Equal(("Deutsch", 2), (GameManager.instance.currentLanguage, GameManager.instance.currentLevel));
         Assert.False(AudioManager.instance.musicEnabled);
+        Game.Do("tap ButtonPlay", "wait 0.5");
+        Assert.False(Source("LEVEL_01", "Level_01_Music").isPlaying);
         File.Delete(prefs);
     }
 

@@ -3,6 +3,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class SlipTests
 {
@@ -113,5 +114,82 @@ public class SlipTests
         Assert.NotEqual(rest, camera.localPosition);
         Game.Do("wait 0.5");
         Assert.Equal(rest, camera.localPosition);
+    }
+
+    [Fact]
+    public void AKillDuringASpawnPassStartsNoWaveSoWavesComeInTurn()
+    {
+        SpawnController spawner = Game.ToLevel().spawnController;
+        for (int frame = 0; frame < 60 * 10 && !(spawner.running && spawner.enemiesAlive == 2); frame++)
+        {
+            EngineHost.Frame();
+        }
+        GameManager.instance.KillEveryone = true;
+        List<int> waves = new List<int> { spawner.currentWave };
+        for (int frame = 0; frame < 60 * 6; frame++)
+        {
+            EngineHost.Frame();
+            if (waves[waves.Count - 1] != spawner.currentWave)
+            {
+                waves.Add(spawner.currentWave);
+            }
+        }
+        Assert.Equal(new[] { 1, 2 }, waves);
+        Assert.Equal("Wave 2", Game.TextOf("TextWavesBanner"));
+    }
+
+    [Fact]
+    public void AmmoThatLeavesTheSightOrIsGoneIsNoLongerInTheArea()
+    {
+        SpawnController spawner = Game.ToLevel().spawnController;
+        Game.Do("wait 5.5");
+        GameManager.instance.FreezeGame = true;
+        Transform soldier = spawner.GetComponentInChildren<enemy>().transform;
+        EnemySenses senses = soldier.GetComponentInChildren<EnemySenses>();
+        GameObject ammo = null;
+        foreach (bool destroy in new[] { false, true })
+        {
+            EngineHost.Build(() =>
+            {
+                ammo = new GameObject("Ammo") { tag = "Ammo" };
+                ammo.transform.position = soldier.position + new Vector3(-5, 5);
+                ammo.AddComponent<Rigidbody2D>().isKinematic = true;
+                ammo.AddComponent<BoxCollider2D>();
+            });
+            Game.Do("wait 0.1");
+            Assert.True(senses.ammoInArea);
+            if (destroy)
+            {
+                Object.Destroy(ammo);
+            }
+            else
+            {
+                ammo.transform.position = soldier.position + new Vector3(-30, 5);
+            }
+            Game.Do("wait 0.1");
+            Assert.False(senses.ammoInArea);
+        }
+    }
+
+    [Fact]
+    public void EveryTickerMessageIsShownWhateverItsLength()
+    {
+        Game.ToMain("""{"app":{"enabled":true,"message":"","updates":{"actualVersion":"1.0","forceUpdate":false,"message":""}},"messages":{"m1":{"English":"Hold on"}}}""");
+        TextMeshProUGUI ticker = Game.Find<TextMeshProUGUI>("TextTicker");
+        Game.Do("wait 0.1");
+        Assert.Equal(("Hold on", 1f), (ticker.text, ticker.color.a));
+        Game.Do("wait 2.5");
+        Assert.Equal(("Hold on", 1f), (ticker.text, ticker.color.a));
+    }
+
+    [Fact]
+    public void AFinishedTutorialShowsNoPanelInALevelThatSpawnsAtOnce()
+    {
+        Game.ToMain();
+        GameManager.instance.levelsPrefabs[0].GetComponent<LevelController>().InitialCutscene = false;
+        PlayerPrefs.SetString("GAME_TUTORIAL", "false");
+        Game.Do("tap ButtonPlay", "wait 0.1");
+        Assert.Null(GameObject.Find("PanelTutorial1"));
+        Assert.Equal(1f, Time.timeScale);
     }
 }

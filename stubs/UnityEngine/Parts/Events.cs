@@ -33,11 +33,21 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
 
+        /// <summary>A call that takes no argument, as the inspector wires one.</summary>
+        public void AddListener(UnityAction call) { listeners.Add(call); }
+
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> call in listeners.ToArray())
+            foreach (Delegate call in listeners.ToArray())
             {
-                call(arg0);
+                if (call is UnityAction<T0> typed)
+                {
+                    typed(arg0);
+                }
+                else
+                {
+                    ((UnityAction)call)();
+                }
             }
         }
     }
