@@ -41,7 +41,7 @@ public class EnemyTests
         return heard;
     }
 
-    static GameObject Body(Vector3 at, string tag, Vector2 v = default)
+    internal static GameObject Body(Vector3 at, string tag, Vector2 v = default)
     {
         GameObject g = null;
         EngineHost.Build(() =>

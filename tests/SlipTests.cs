@@ -146,16 +146,9 @@ public class SlipTests
         GameManager.instance.FreezeGame = true;
         Transform soldier = spawner.GetComponentInChildren<enemy>().transform;
         EnemySenses senses = soldier.GetComponentInChildren<EnemySenses>();
-        GameObject ammo = null;
         foreach (bool destroy in new[] { false, true })
         {
-            EngineHost.Build(() =>
-            {
-                ammo = new GameObject("Ammo") { tag = "Ammo" };
-                ammo.transform.position = soldier.position + new Vector3(-5, 5);
-                ammo.AddComponent<Rigidbody2D>().isKinematic = true;
-                ammo.AddComponent<BoxCollider2D>();
-            });
+            GameObject ammo = EnemyTests.Body(soldier.position + new Vector3(-5, 5), "Ammo");
             Game.Do("wait 0.1");
             Assert.True(senses.ammoInArea);
             if (destroy)
