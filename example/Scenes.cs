@@ -174,8 +174,8 @@ public static class Scenes
 
         AudioManager audio = Make("AudioManager", null).AddComponent<AudioManager>();
         Set(audio, "audioBundles", new AudioBundle[] {
-            new AudioBundle { bundleName = "MAIN_MENU", sounds = Sounds("Button_Click"), music = Sounds("Menu_Music") },
-            new AudioBundle { bundleName = "LEVEL_01", sounds = Sounds("Shoot_1", "Shoot_2", "Shoot_Denied_1", "Shoot_Denied_2", "Ship_Bell", "Enemy_Approaching", "Level_Completed", "Game_Over", "Finish_Level"), music = Sounds("Level_01_Music") },
+            new AudioBundle { bundleName = "MAIN_MENU", sounds = Sounds("Button_Click"), music = new[] { new Sound { clip = Clip("Menu_Music"), loop = true } } },
+            new AudioBundle { bundleName = "LEVEL_01", sounds = Sounds("Shoot_1", "Shoot_2", "Shoot_Denied_1", "Shoot_Denied_2", "Ship_Bell", "Enemy_Approaching", "Level_Completed", "Game_Over", "Finish_Level"), music = new[] { new Sound { clip = Clip("Level_01_Music"), loop = true } } },
             new AudioBundle { bundleName = "LEVEL_01_ENEMIES", sounds = Sounds("Enemy_Damage", "Enemy_Dead", "Enemy_Talk_1", "Enemy_Talk_2"), music = new Sound[0] } });
 
         Camera camera = Make("Main Camera", null).AddComponent<Camera>();

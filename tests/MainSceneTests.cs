@@ -18,6 +18,12 @@ public class MainSceneTests
         string prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
         Game.Start(null, prefs);
         Game.Do("tap ToggleAccept", "tap ButtonContinue", "wait 0.5");
+        PlayerPrefs.SetString("GAME_TUTORIAL", "false");
+        Game.Do("tap ButtonPlay", "wait 4");
+        Assert.True(Source("LEVEL_01", "Level_01_Music").isPlaying);
+
+        Game.Start(null, prefs);
+        Game.Do("wait 0.5");
         GameManager.instance.setGameSettings(new GameSettings("Deutsch", true, 0));
         GameManager.instance.currentLevel = 2;
         Game.Do("tap ButtonMusic");
