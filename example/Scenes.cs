@@ -410,7 +410,7 @@ public static class Scenes
         pointing.shootDeniedAudioNames = new string[] { "Shoot_Denied_1", "Shoot_Denied_2" };
         pointing.cameraShakeAmount = 0.5f;
         pointing.cameraShakeLenght = 0.2f;
-        pointing.wasteSpeed = 20;
+        pointing.wasteSpeed = 0.34f;
 
         script.PlayerArmRotation = arm;
         script.PlayerPointer = pointer;

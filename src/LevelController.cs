@@ -344,11 +344,12 @@ public class LevelController : MonoBehaviour, IMethodsCallbacks {
         }
 
         // The stored best score is overwritten only when this run beats it, and is never lowered.
-        if (GameManager.instance.currentLevelStats.Score > GameManager.instance.currentLevelStats.BestScore) {
+        if (GameManager.instance != null && GameManager.instance.currentLevelStats.Score > GameManager.instance.currentLevelStats.BestScore) {
             PlayerPrefs.SetInt(levelName, GameManager.instance.currentLevelStats.Score);
         }
 
-        uploadScore(); // upload database
+        if (GameManager.instance != null)
+            uploadScore(); // upload database
 
         if (GameManager.instance != null) {
             Debug.Log("current level to manager: " + GameManager.instance.currentLevel);

@@ -228,7 +228,7 @@ public class PointingController : MonoBehaviour
                 currentAudioIndexEnabled = UnityEngine.Random.Range(0, shootAudioNames.Length);
             }
 
-            AudioManager.instance.PlayAudio(levelParent.GetComponent<LevelConfiguration>().levelBundleName, shootAudioNames[currentAudioIndexEnabled], false);
+            AudioManager.instance.PlayAudio(levelController.GetComponent<LevelConfiguration>().levelBundleName, shootAudioNames[currentAudioIndexEnabled], false);
             previousAudioIndexShootEnabled = currentAudioIndexEnabled;
         }
 
@@ -298,9 +298,8 @@ public class PointingController : MonoBehaviour
         }
         else if (staminaAmount > 0 && recovering == false)
         {
-            // The stamina cost scales with frame time, so each shot costs wasteSpeed times that
-            // frame's deltaTime.
-            staminaAmount -= wasteSpeed * Time.deltaTime;
+            // Each shot costs wasteSpeed of stamina.
+            staminaAmount -= wasteSpeed;
             Shoot();
             if(staminaAmount <= 0)
             {
@@ -309,7 +308,7 @@ public class PointingController : MonoBehaviour
 
             staminaAmount = Mathf.Clamp(staminaAmount, 0, 1);
         }
-        else if(recovering == true)
+        else if(recovering == true && AudioManager.instance != null && shootDeniedAudioNames.Length > 0)
         {
             // The denied sound plays only during recovery, and avoids repeating the previous clip.
             while (previousAudioIndexShootDisabled == currentAudioIndexDisabled && shootDeniedAudioNames.Length > 1)
@@ -317,9 +316,11 @@ public class PointingController : MonoBehaviour
                 currentAudioIndexDisabled = UnityEngine.Random.Range(0, shootDeniedAudioNames.Length);
             }
 
-            AudioManager.instance.PlayAudio(levelParent.GetComponent<LevelConfiguration>().levelBundleName, shootDeniedAudioNames[currentAudioIndexDisabled], false);
+            AudioManager.instance.PlayAudio(levelController.GetComponent<LevelConfiguration>().levelBundleName, shootDeniedAudioNames[currentAudioIndexDisabled], false);
             previousAudioIndexShootDisabled = currentAudioIndexDisabled;
         }
+        // A later release without a drag that sets it again fires nothing.
+        force = 0;
 
         if (levelController != null)
         {
@@ -343,14 +344,14 @@ public class PointingController : MonoBehaviour
 
     IEnumerator Release()
     {
+        Vector3 initPos = transform.position;
         while(transform.position != rbHook.transform.position)
         {
-            Vector3 initPos = transform.position;
             Vector3 finalPos = rbHook.transform.position;
             float step = speed * Time.deltaTime;
             transform.position = Vector3.MoveTowards(transform.position, finalPos, step);
-            // Alpha is the remaining distance divided by the distance at the start of this step,
-            // so it shrinks as the handle approaches.
+            // Alpha is the remaining distance divided by the distance at release, so it shrinks as
+            // the handle approaches.
             var fadeStep = (transform.position - finalPos).magnitude / (initPos - finalPos).magnitude;
             sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, fadeStep);
             yield return null;

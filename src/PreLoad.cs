@@ -178,7 +178,8 @@ public class PreLoad : MonoBehaviour, IMethodsCallbacks
 
     /// <summary>
     /// ValueChanged fires with the current data and again on every later change. Both handlers can
-    /// therefore run many times, and each call here adds another pair of subscriptions.
+    /// therefore run many times, and each call here adds another pair of subscriptions, until
+    /// OnDestroy removes them.
     /// </summary>
     public void getServerInformation(string code, IMethodsCallbacks callback)
     {
@@ -186,6 +187,15 @@ public class PreLoad : MonoBehaviour, IMethodsCallbacks
         this.currentCode = code;
         dataRef.Child("app").ValueChanged += this.ValueHandled;
         dataRef.Child("messages").ValueChanged += this.MessagesValueHandled;
+    }
+
+    private void OnDestroy()
+    {
+        if (dataRef != null)
+        {
+            dataRef.Child("app").ValueChanged -= this.ValueHandled;
+            dataRef.Child("messages").ValueChanged -= this.MessagesValueHandled;
+        }
     }
 
     /// <summary>
@@ -257,6 +267,9 @@ public class PreLoad : MonoBehaviour, IMethodsCallbacks
         string message = "NOT_FOUNDED";
         if (dataSnapshot != null)
         {
+            // Each snapshot holds the whole node, so the lists are filled anew.
+            newsList.Clear();
+            this.badWords.Clear();
             if (dataSnapshot.HasChild("enabled"))
             {
                 // A boolean value's ToString gives "True" or "False". A stored string "true" in

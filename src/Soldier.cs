@@ -65,7 +65,7 @@ public class Soldier : MonoBehaviour
             // barricade.
             targets = loseManager.objectsToLose;
         }
-        // Rolled once at spawn; Jump rolls fear again on every frame it is considered.
+        // Rolled once at spawn; a scared soldier never jumps.
         isAlsoAChicken = getAmIScare();
         setTarget();
         initialize(maxHitsResistance, health, speedRange, jump, isDead);
@@ -304,9 +304,8 @@ public class Soldier : MonoBehaviour
 
     private void Jump()
     {
-        // ammoInArea comes from the child named Sight; the fresh fear roll can cancel a jump on
-        // any frame.
-        if (sense.ammoInArea && !isFalling && !getAmIScare())
+        // ammoInArea comes from the child named Sight; the fear rolled at spawn cancels every jump.
+        if (sense.ammoInArea && !isFalling && !isAlsoAChicken)
         {
             GetComponent<Rigidbody2D>().velocity = new Vector2(GetComponent<Rigidbody2D>().velocity.x, jump);
             isFalling = true;

@@ -122,7 +122,7 @@ public class SpawnController : MonoBehaviour
 
         if (running) stopSpawning();
 
-        if (_spawner == null)
+        if (_spawner == null || !running)
         {
             _spawner = Spawning(initialStartDelay);
         }
@@ -132,8 +132,8 @@ public class SpawnController : MonoBehaviour
 
     public void stopSpawning()
     {
-        // Only stops while running is true; once a wave has finished spawning, the stored iterator
-        // is kept and restarted.
+        // Only stops while running is true; once a wave has finished spawning, startSpawning makes a
+        // new iterator.
         if (running && _spawner != null)
         {
             StopCoroutine(_spawner);
@@ -182,7 +182,7 @@ public class SpawnController : MonoBehaviour
 
             Debug.LogError("Lanzando Jefes! Oleada: " + currentWave + " Bosses per Wave: " + bossesPerWave);
 
-            if (bossPrefabs != null && bossesPerWave > 0)
+            if (bossPrefabs != null && bossPrefabs.Length > 0 && bossesPerWave > 0)
             {
                 for (int i = 0; i < bossesPerWave; i++)
                 {
@@ -294,14 +294,14 @@ public class SpawnController : MonoBehaviour
                 for (int i = 0; i < enemiesPrefabsConfigurations.Length; i++)
                 {
                     // Configs stay eligible from their showInWave onwards; if none qualify, the
-                    // Range call below gives 0 and indexing the empty list throws.
+                    // wave spawns nobody.
                     if (currentWave >= enemiesPrefabsConfigurations[i].showInWave)
                     {
                         possibleEnemiesForThisAssault.Add(enemiesPrefabsConfigurations[i]);
                     }
                 }
 
-                for (int i = 0; i < enemiesPerWave; i++)
+                for (int i = 0; i < enemiesPerWave && possibleEnemiesForThisAssault.Count > 0; i++)
                 {
                     GameObject ourEnemy = null;
 

@@ -64,7 +64,7 @@ public class Tiling : MonoBehaviour {
 
         if(reverseScale == true)
         {
-            newBuddy.gameObject.GetComponent<SpriteRenderer>().flipX = true;
+            newBuddy.gameObject.GetComponent<SpriteRenderer>().flipX = !newBuddy.gameObject.GetComponent<SpriteRenderer>().flipX;
         }
         // parenting our new body to our tiling element
         newBuddy.parent = transform.parent;

@@ -202,8 +202,8 @@ public class Timer : MonoBehaviour
     }
 
     /// <summary>
-    /// Only one mode is set up, and countdown wins if both flags are true. Flags for the mode not
-    /// chosen keep their current values.
+    /// Only one mode is set up, and countdown wins if both flags are true. A chronometer clears
+    /// the countdown flag; the chronometer flag keeps its value when a countdown is chosen.
     /// </summary>
     public void setTimer(float chronometerTimeLimit, float countDownTimeLimit, string timeFormatCode, bool isChronometer, bool isCountdown,
         bool switchToChronometer, string code, IMethodsCallbacks callback) {
@@ -217,6 +217,7 @@ public class Timer : MonoBehaviour
         else if (isChronometer)
         {
             this.isChronometer = isChronometer;
+            this.isCountdown = false;
             this.chronometerTimeLimit = chronometerTimeLimit;
             this.stopTimerChronometer = false;
         }

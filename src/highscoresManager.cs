@@ -16,6 +16,7 @@ public class highscoresManager : MonoBehaviour
 
     FirebaseDatabase database;
     DatabaseReference dataRef;
+    Query scoresQuery;
 
     public string date;
 
@@ -187,17 +188,22 @@ public class highscoresManager : MonoBehaviour
     public void disconnectListener()
     {
         dataRef.ValueChanged -= HandleTopScoresChange;
+        if (scoresQuery != null)
+        {
+            scoresQuery.ValueChanged -= HandleTopScoresChange;
+        }
     }
 
     /// <summary>
     /// Every query uses this handler. The snapshot key is the last path segment, the level name, so
-    /// updates for any level other than the selected one are dropped.
+    /// updates for any level other than the selected one are dropped; an error without a snapshot
+    /// shows the empty state.
     /// </summary>
     void HandleTopScoresChange(object sender, ValueChangedEventArgs args)
     {
-        Debug.LogError(args.Snapshot.Key.ToString());
+        Debug.LogError(args.Snapshot?.Key);
 
-        if (currentLevelSelected != args.Snapshot.Key.ToString())
+        if (args.Snapshot != null && currentLevelSelected != args.Snapshot.Key.ToString())
             return;
 
         if (args.DatabaseError != null) {
@@ -387,9 +393,11 @@ public class highscoresManager : MonoBehaviour
     void getHighScores(string countryCode,string date,string levelName){
         Debug.Log(countryCode + " - " + date + " - " + levelName);
             // The path is scoreboard/country/date/level. LimitToLast after ordering by score keeps
-            // the highest highscorelistLimitTo entries, for example 10.
-            dataRef.Child("scoreboard/" + countryCode +  "/" + date  + "/" + levelName)
-                .OrderByChild("score").LimitToLast(highscorelistLimitTo)
-                .ValueChanged += HandleTopScoresChange;
+            // the highest highscorelistLimitTo entries, for example 10. Only the latest query is
+            // listened to.
+            disconnectListener();
+            scoresQuery = dataRef.Child("scoreboard/" + countryCode +  "/" + date  + "/" + levelName)
+                .OrderByChild("score").LimitToLast(highscorelistLimitTo);
+            scoresQuery.ValueChanged += HandleTopScoresChange;
     }
 }

@@ -186,7 +186,7 @@ public class EffectsTests
         Assert.Equal(5, shake.transform.position.x);
         shake.shaking = true;
         EngineHost.Run(0.5f);
-        Assert.Equal(Mathf.Sin(Time.time * 2) * 3, shake.transform.position.x, 4);
+        Assert.Equal(5 + Mathf.Sin(Time.time * 2) * 3, shake.transform.position.x, 4);
         Assert.Equal(1, shake.transform.position.y);
         ParticleSystem ps = fx.GetComponent<ParticleSystem>();
         Assert.False(ps.isPlaying);

@@ -203,12 +203,16 @@ public class EnemyTests
         GameManager.instance.FreezeGame = false;
         float y = t.position.y, top = y;
         GameObject ammo = Body(t.position + new Vector3(-5, 5), "Ammo");
-        for (int i = 0; i < 30; i++)
+        foreach (bool scared in new[] { true, false })
         {
-            EngineHost.Frame();
-            top = Math.Max(top, t.position.y);
+            s.isAlsoAChicken = scared;
+            for (int i = 0; i < 30; i++)
+            {
+                EngineHost.Frame();
+                top = Math.Max(top, t.position.y);
+            }
+            Assert.Equal(!scared, top > y + 0.1f);
         }
-        Assert.True(top > y + 0.1f);
         Object.Destroy(ammo);
         barricades[0].GetComponent<Barricade>().eliminated = true;
         t.position = new Vector3(19, y);

@@ -74,6 +74,10 @@ public class HighscoreTests
         new FirebaseService().setScore(new HighScoresModel("Two", 70), "LEVEL_02");
         Game.Do("wait 0.1");
         Assert.Equal(new[] { "ButtonFirstPlace(Clone) 1 Two 70" }, Rows(board));
+        Game.Do("tap ButtonCloseHighscores");
+        new FirebaseService().setScore(new HighScoresModel("Closed", 80), "LEVEL_02");
+        Game.Do("wait 0.1");
+        Assert.Single(Rows(board));
     }
 
     [Fact]

@@ -187,13 +187,21 @@ public class LevelTests
         Game.Do("wait 0.1");
         Assert.Equal(hook.position, handle.transform.position);
         Assert.Equal(0f, handle.color.a);
+        Vector2 at = Camera.main.WorldToScreenPoint(handle.transform.position);
+        EngineHost.Mouse(at, true);
+        Game.Do("wait 0.02");
+        EngineHost.Mouse(at, false);
+        Game.Do("wait 0.02");
+        Assert.Equal(2, shots().Length);
         Game.Do("press PlayerPointer", "drag -200 -100", "release", "wait 0.1", "press PlayerPointer", "drag -200 -100", "release");
         Assert.Equal(4, GameManager.instance.currentLevelStats.ShotsAmount);
+        handle.GetComponent<PointingController>().levelParent = null;
         Game.Do("wait 3", "press PlayerPointer", "drag -200 -100", "release");
         Assert.Equal(4, shots().Length);
         Assert.True(Playing("Shoot_Denied_1") || Playing("Shoot_Denied_2"));
         Game.Do("wait 0.5", "press PlayerPointer", "drag -200 -100", "release");
         Assert.Equal(5, shots().Length);
+        Assert.True(Playing("Shoot_1") || Playing("Shoot_2"));
     }
 
     [Fact]

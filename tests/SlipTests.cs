@@ -76,8 +76,7 @@ public class SlipTests
         Assert.Equal(5 + 3, boss.fireRate);
     }
 
-    [Fact]
-    public void TimerPadsEveryFieldAfterTheFirst()
+    static Timer FreshTimer()
     {
         EngineHost.Reset();
         Timer timer = null;
@@ -87,6 +86,13 @@ public class SlipTests
             text.AddComponent<TextMeshProUGUI>();
             timer = text.AddComponent<Timer>();
         });
+        return timer;
+    }
+
+    [Fact]
+    public void TimerPadsEveryFieldAfterTheFirst()
+    {
+        Timer timer = FreshTimer();
         timer.setTimer(0, 65.3125f, string.Empty, false, true, false, "T", new Callback());
         EngineHost.Frame(0.25f);
         Assert.Equal("1:05", timer.textTimer.text);
@@ -95,6 +101,15 @@ public class SlipTests
         Assert.Equal("1:05:062", timer.textTimer.text);
         Assert.Equal(new[] { "5", "5:062", "1:05:062", "1:01:05:062", "1:01:01:05:062", "1:05" },
             new[] { "1", "2", "3", "4", "5", "" }.Select(f => timer.getFormattedTime(f == "2" ? 5.0625f : f == "4" ? 3665.0625f : f == "5" ? 90065.0625f : 65.0625f, f)));
+    }
+
+    [Fact]
+    public void AChronometerSetOnAFreshTimerCountsUp()
+    {
+        Timer timer = FreshTimer();
+        timer.setTimer(5, 0, string.Empty, true, false, false, "T", new Callback());
+        EngineHost.Run(1);
+        Assert.InRange(timer.getPositivieTime(), 0.9f, 1.1f);
     }
 
     class Callback : IMethodsCallbacks
