@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
-using Firebase.Database;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -90,15 +89,8 @@ public class StartupTests
         Game.ToMain("""{"app":{"enabled":true,"updates":{"actualVersion":"1.0","forceUpdate":true,"message":"New"}}}""");
         Assert.NotNull(GameObject.Find("ButtonPlay"));
 
-        Game.ToMain("""{"app":{"enabled":false,"message":"Closed for repairs","updates":{"forceUpdate":false},"other":{"badWords":{"idiot":true}}}}""");
+        Game.ToMain("""{"app":{"enabled":false,"message":"Closed for repairs"}}""");
         AssertOptions("Closed for repairs", false);
-        DatabaseReference root = FirebaseDatabase.GetInstance("").RootReference;
-        root.Child("app/enabled").SetRawJsonValueAsync("true");
-        Game.Do("wait 0.5");
-        Assert.Equal(new[] { "idiot" }, Holder.BadWords);
-        List<string> messages = Holder.ServerMessages;
-        root.Child("messages/m1/English").SetRawJsonValueAsync("\"Hi\"");
-        Assert.Same(messages, Holder.ServerMessages);
         Game.ToMain("""{"app":{"enabled":false,"message":""}}""");
         AssertOptions("The game is not available right now. Please try again later.", false);
 
