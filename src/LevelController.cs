@@ -348,10 +348,8 @@ public class LevelController : MonoBehaviour, IMethodsCallbacks {
             PlayerPrefs.SetInt(levelName, GameManager.instance.currentLevelStats.Score);
         }
 
-        if (GameManager.instance != null)
-            uploadScore(); // upload database
-
         if (GameManager.instance != null) {
+            uploadScore(); // upload database
             Debug.Log("current level to manager: " + GameManager.instance.currentLevel);
             GameManager.instance.levelCompletedManager(GameManager.instance.currentLevel);
         }

@@ -122,10 +122,9 @@ public class SpawnController : MonoBehaviour
 
         if (running) stopSpawning();
 
-        if (_spawner == null || !running)
-        {
-            _spawner = Spawning(initialStartDelay);
-        }
+        // A pass that was running has just been stopped and a finished one cannot restart, so a
+        // new iterator is made every time.
+        _spawner = Spawning(initialStartDelay);
 
         StartCoroutine(_spawner);
     }
