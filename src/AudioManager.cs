@@ -165,9 +165,7 @@ public class AudioManager : MonoBehaviour
 
     GameObject getExistentAudioGameObject(string audioGameObjectName)
     {
-        GameObject bundleGameObject = null;
-        bundleGameObject = GameObject.Find(audioGameObjectName);
-        return bundleGameObject;
+        return GameObject.Find(audioGameObjectName);
     }
 
     private bool hasBundle(string name)

@@ -517,9 +517,9 @@ public class LevelController : MonoBehaviour, IMethodsCallbacks {
         buttonMoveCameraRight.interactable = false;
 
         if (movePoints._movePoints != null) {
-            foreach (GameObject aux in movePoints._movePoints) {
-                if (aux.activeSelf) {
-                    aux.GetComponent<CircleCollider2D>().enabled = false;
+            foreach (GameObject point in movePoints._movePoints) {
+                if (point.activeSelf) {
+                    point.GetComponent<CircleCollider2D>().enabled = false;
 
                 }
             }
@@ -533,9 +533,9 @@ public class LevelController : MonoBehaviour, IMethodsCallbacks {
         buttonMoveCameraRight.interactable = true;
 
         if (movePoints._movePoints != null) {
-            foreach (GameObject aux in movePoints._movePoints) {
-                if (aux.activeSelf) {
-                    aux.GetComponent<CircleCollider2D>().enabled = true;
+            foreach (GameObject point in movePoints._movePoints) {
+                if (point.activeSelf) {
+                    point.GetComponent<CircleCollider2D>().enabled = true;
                 }
             }
         }

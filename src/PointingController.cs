@@ -133,10 +133,10 @@ public class PointingController : MonoBehaviour
     {
         Vector3 dir = Camera.main.ScreenToWorldPoint(mousePosition) - WeaponRotation.transform.position;
         dir.Normalize();
-        float rotateToTheThing = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         // Adding 180 degrees points the weapon away from the touch, in the opposite direction to
         // the drag.
-        WeaponRotation.transform.rotation = Quaternion.Euler(0f, 0f, rotateToTheThing + 180);
+        WeaponRotation.transform.rotation = Quaternion.Euler(0f, 0f, angle + 180);
     
         if(rbHook.position.x < transform.position.x)
         {

@@ -343,11 +343,11 @@ public class PreLoad : MonoBehaviour, IMethodsCallbacks
             {
                 if (dataSnapshot.Child("other").HasChild("badWords"))
                 {
-                    foreach (DataSnapshot NewsSnap in dataSnapshot.Child("other").Child("badWords").Children)
+                    foreach (DataSnapshot BadWordSnap in dataSnapshot.Child("other").Child("badWords").Children)
                     {
                         // Only the child keys are used as words, and their values are ignored.
                         // Example: {foo:true} adds "foo".
-                        this.badWords.Add(NewsSnap.Key.ToString());
+                        this.badWords.Add(BadWordSnap.Key);
                     }
                 }
             }
@@ -569,7 +569,7 @@ public class PreLoad : MonoBehaviour, IMethodsCallbacks
                 return;
             }
         }
-        this.StartGame(); ;
+        this.StartGame();
     }
 
     public void OpenPlayStore()

@@ -30,7 +30,7 @@ public class Projectile : MonoBehaviour
         float velocity_y = velocity * Mathf.Sin(angle);
 
         //activate the ball
-        GameObject ObjectBall = Instantiate(ball, throwPoint.position, Quaternion.Euler(new Vector3(0, 0, 0)));
+        GameObject ObjectBall = Instantiate(ball, throwPoint.position, Quaternion.identity);
         Rigidbody2D obj_body = ObjectBall.GetComponent<Rigidbody2D>();
         obj_body.velocity = new Vector2(velocity_x, velocity_y);
     }

@@ -41,7 +41,7 @@ public class ScrollingText : MonoBehaviour
         containerEndX = containerCorners[3].x;
 
         currentMessagesLanguage = Holder.CurrentMessagesLanguage != null ? Holder.CurrentMessagesLanguage : GameManager.instance != null ? GameManager.instance.currentLanguage : "TODOS_NULOS";
-        this.messages = Holder.ServerMessages != null ? Holder.ServerMessages : null;
+        this.messages = Holder.ServerMessages;
 
         if (this.messages == null)
         {

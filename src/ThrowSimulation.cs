@@ -25,16 +25,16 @@ public class ThrowSimulation : MonoBehaviour {
      // Fixed 1.5 s delay before launch.
      yield return new WaitForSeconds(1.5f);
 
-     Projectile.position = myTransform.position + new Vector3(0, 0, 0);
+     Projectile.position = myTransform.position;
 
      float target_Distance = Vector3.Distance(Projectile.position, Target.position);
 
      // From the range formula R = v^2 sin(2θ)/g this gives v^2, which is why the square root is
      // taken below; 10 units at 45° and g 9.8 give 98.
-     float projectile_Velocity = target_Distance / (Mathf.Sin(2 * firingAngle * Mathf.Deg2Rad) / gravity);
+     float projectile_VelocitySquared = target_Distance / (Mathf.Sin(2 * firingAngle * Mathf.Deg2Rad) / gravity);
 
-     float Vx = Mathf.Sqrt(projectile_Velocity) * Mathf.Cos(firingAngle * Mathf.Deg2Rad);
-     float Vy = Mathf.Sqrt(projectile_Velocity) * Mathf.Sin(firingAngle * Mathf.Deg2Rad);
+     float Vx = Mathf.Sqrt(projectile_VelocitySquared) * Mathf.Cos(firingAngle * Mathf.Deg2Rad);
+     float Vy = Mathf.Sqrt(projectile_VelocitySquared) * Mathf.Sin(firingAngle * Mathf.Deg2Rad);
 
      // Flight time from horizontal distance over horizontal speed; at 45° it is about 10 / 7 =
      // 1.43 s for the example.

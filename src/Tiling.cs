@@ -60,7 +60,7 @@ public class Tiling : MonoBehaviour {
         // calculating the new position for our new buddy
         Vector3 newPosition = new Vector3(transform.localPosition.x + transform.localScale.x * spriteWidth * rightOrleft, transform.localPosition.y, transform.position.z);
         // instantiating our new body and storing him in a variable
-        Transform newBuddy = Instantiate(transform, newPosition, transform.rotation) as Transform;
+        Transform newBuddy = Instantiate(transform, newPosition, transform.rotation);
 
         if(reverseScale == true)
         {

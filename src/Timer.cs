@@ -144,27 +144,27 @@ public class Timer : MonoBehaviour
         // format shows 1:15.
         if (timeFormat.Equals("1"))
         {
-            textTimer.text = string.Format("{0:D0}", timeSpan.Seconds).ToString();
+            textTimer.text = string.Format("{0:D0}", timeSpan.Seconds);
         }
         else if (timeFormat.Equals("2"))
         {
-            textTimer.text = string.Format("{0:D0}:{1:D3}", timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D3}", timeSpan.Seconds, timeSpan.Milliseconds);
         }
         else if (timeFormat.Equals("3"))
         {
-            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D3}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D3}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
         }
         else if (timeFormat.Equals("4"))
         {
-            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
         }
         else if (timeFormat.Equals("5"))
         {
-            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D2}:{4:D3}", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D2}:{4:D3}", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
         }
         else
         {
-            textTimer.text = string.Format("{0:D0}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds).ToString();
+            textTimer.text = string.Format("{0:D0}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds);
         }
     }
 
@@ -176,27 +176,27 @@ public class Timer : MonoBehaviour
         TimeSpan timeSpan = TimeSpan.FromSeconds(time);
         if (formatCode.Equals("1"))
         {
-            returnValue = string.Format("{0:D0}", timeSpan.Seconds).ToString();
+            returnValue = string.Format("{0:D0}", timeSpan.Seconds);
         }
         else if (formatCode.Equals("2"))
         {
-            returnValue = string.Format("{0:D0}:{1:D3}", timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D3}", timeSpan.Seconds, timeSpan.Milliseconds);
         }
         else if (formatCode.Equals("3"))
         {
-            returnValue = string.Format("{0:D0}:{1:D2}:{2:D3}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D2}:{2:D3}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
         }
         else if (formatCode.Equals("4"))
         {
-            returnValue = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D3}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
         }
         else if (formatCode.Equals("5"))
         {
-            returnValue = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D2}:{4:D3}", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D2}:{2:D2}:{3:D2}:{4:D3}", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds);
         }
         else
         {
-            returnValue = string.Format("{0:D0}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds).ToString();
+            returnValue = string.Format("{0:D0}:{1:D2}", timeSpan.Minutes, timeSpan.Seconds);
         }
         return returnValue;
     }

@@ -244,24 +244,24 @@ public class highscoresManager : MonoBehaviour
                 for(int a = 0; a < highscoreList.Count; a++)
                 {
                     // Ranks 1 to 3 use their own templates and every later rank uses buttonXPlace.
-                    GameObject putobject = buttonFirstPlace;
+                    GameObject rankTemplate = buttonFirstPlace;
 
                     if ( a == 0){
-                        putobject = buttonFirstPlace;
+                        rankTemplate = buttonFirstPlace;
                     }else if ( a == 1){
-                        putobject = buttonSecondPlace;
+                        rankTemplate = buttonSecondPlace;
                     }else if ( a == 2){
-                        putobject = buttonThirdPlace;
+                        rankTemplate = buttonThirdPlace;
                     }else{
-                        putobject = buttonXPlace;
+                        rankTemplate = buttonXPlace;
                     }
 
                     // The template's texts are set before Instantiate so the copy carries this
                     // rank, name and score.
-                    putobject.transform.Find("TextPosition").GetComponent<TextMeshProUGUI>().text = (a+1).ToString();
-                    putobject.transform.Find("TextName").GetComponent<TextMeshProUGUI>().text = highscoreList[a].name;
-                    putobject.transform.Find("TextScore").GetComponent<TextMeshProUGUI>().text = highscoreList[a].score.ToString();
-                    Instantiate(putobject, scrolllistContentHighscore.transform);
+                    rankTemplate.transform.Find("TextPosition").GetComponent<TextMeshProUGUI>().text = (a+1).ToString();
+                    rankTemplate.transform.Find("TextName").GetComponent<TextMeshProUGUI>().text = highscoreList[a].name;
+                    rankTemplate.transform.Find("TextScore").GetComponent<TextMeshProUGUI>().text = highscoreList[a].score.ToString();
+                    Instantiate(rankTemplate, scrolllistContentHighscore.transform);
                 }
             }else{
                 Debug.LogError("DATA NULA " + args.DatabaseError.Message);
