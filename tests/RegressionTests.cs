@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class SlipTests
+public class RegressionTests
 {
     [Fact]
     public void TimedLevelCompletesWhenItsCountdownEnds()
